@@ -106,7 +106,7 @@ namespace UnityEngine
         public static Color white => new Color { r = 1f, g = 1f, b = 1f, a = 1f };
     }
 
-    public enum TextAnchor { UpperLeft, MiddleCenter, LowerRight }
+    public enum TextAnchor { UpperLeft, LowerRight }
 
     public class RectOffset
     {
