@@ -63,7 +63,7 @@ namespace OnTogetherMods.Shared
                 Canvas found = parent.GetComponent<Canvas>();
                 if(found != null) top = found;
             }
-            return ((UnityEngine.Object)top.gameObject).name.StartsWith(
+            return top.gameObject.name.StartsWith(
                 CanvasPrefix, StringComparison.Ordinal);
         }
 
@@ -194,12 +194,11 @@ namespace OnTogetherMods.Shared
 
         static System.Collections.Hashtable Panels()
         {
-            const string Key = TableKey;
-            var table = AppDomain.CurrentDomain.GetData(Key) as System.Collections.Hashtable;
+            var table = AppDomain.CurrentDomain.GetData(TableKey) as System.Collections.Hashtable;
             if(table == null)
             {
                 table = new System.Collections.Hashtable();
-                AppDomain.CurrentDomain.SetData(Key, table);
+                AppDomain.CurrentDomain.SetData(TableKey, table);
             }
             return table;
         }
