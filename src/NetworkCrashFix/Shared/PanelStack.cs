@@ -130,7 +130,7 @@ namespace OnTogetherMods.Shared
             table[id] = new double[] { order, size.y, frame };
 
             float width = Width;
-            float left = Mathf.Max(Margin, width * 0.85f - size.x);
+            float left = Mathf.Max(Margin, width * (1f - FromRight) - size.x);
             float bottom = Bottom(left + size.x, frame) - size.y;
             // A panel only keeps its slot while it was drawn in the last
             // couple of frames.
@@ -151,7 +151,7 @@ namespace OnTogetherMods.Shared
         // pixels and converted to the reference space here.
         static float Bottom(float windowRight, int frame)
         {
-            float bottom = Margin * 53f;
+            float bottom = 1080f - Margin;
             var button = AppDomain.CurrentDomain.GetData(IconBarKey) as double[];
             if(button != null && frame - button[4] <= 2)
             {
