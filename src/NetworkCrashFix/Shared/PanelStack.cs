@@ -137,11 +137,11 @@ namespace OnTogetherMods.Shared
             foreach(System.Collections.DictionaryEntry entry in table)
             {
                 string other = (string)entry.Key;
-                var rect = (double[])entry.Value;
-                bool stacked = frame - (int)rect[2] <= 2 &&
-                    ((int)rect[0] < order ||
-                    ((int)rect[0] == order && string.CompareOrdinal(other, id) < 0));
-                if(other != id && stacked) bottom -= (float)rect[1] + Gap;
+                var panel = (double[])entry.Value;
+                bool stacked = frame - (int)panel[2] <= 2 &&
+                    ((int)panel[0] < order ||
+                    ((int)panel[0] == order && string.CompareOrdinal(other, id) < 0));
+                if(other != id && stacked) bottom -= (float)panel[1] + Gap;
             }
             return new Rect(left, bottom, size.x, size.y);
         }
@@ -152,12 +152,12 @@ namespace OnTogetherMods.Shared
         static float Bottom(float windowRight, int frame)
         {
             float bottom = 1080f - Margin;
-            var button = AppDomain.CurrentDomain.GetData(IconBarKey) as double[];
-            if(button != null && frame - button[4] <= 2)
+            var iconBar = AppDomain.CurrentDomain.GetData(IconBarKey) as double[];
+            if(iconBar != null && frame - iconBar[4] <= 2)
             {
                 float scale = 1080f / Screen.height;
-                if(button[0] * scale < windowRight + Gap)
-                    bottom = Mathf.Min(bottom, (float)button[1] * scale - Gap);
+                if(iconBar[0] * scale < windowRight + Gap)
+                    bottom = Mathf.Min(bottom, (float)iconBar[1] * scale - Gap);
             }
             return bottom;
         }
